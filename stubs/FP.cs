@@ -55,7 +55,9 @@ namespace FPUser
                 {
                     n = stream.Read(buffer, offset, count);
                 }
-                catch (IOException e) when (e.InnerException is SocketException s && s.SocketErrorCode == SocketError.TimedOut)
+                // Mono reports the read timeout as WouldBlock, .NET as TimedOut.
+                catch (IOException e) when (e.InnerException is SocketException s
+                    && (s.SocketErrorCode == SocketError.TimedOut || s.SocketErrorCode == SocketError.WouldBlock))
                 {
                     throw new TimeoutException("ФУ не отговаря");
                 }
