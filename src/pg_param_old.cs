@@ -168,10 +168,10 @@ namespace FPUser
             // The value is compared as a number, so "111" and "00111" count as equal and are not
             // rewritten.
             if (int.Parse(timeout) != prev_to)
-                fp.SendCommand(true, "<5;W;{0}", timeout.PadLeft(5, '0').Substring(0, 5));
+                fp.SendCommand(true, "<5;W;{0:00000}", int.Parse(timeout));
 
             if (int.Parse(timeout_change) != prev_toc)
-                fp.SendCommand(true, "<4;W;{0}", timeout_change.PadLeft(5, '0').Substring(0, 5));
+                fp.SendCommand(true, "<4;W;{0:00000}", int.Parse(timeout_change));
 
             // Counters reset before debit, and the timeouts are written before both; each step is
             // a separate command.

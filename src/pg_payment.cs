@@ -56,8 +56,8 @@ namespace FPUser
         public override void program()
         {
             // A null rate is sent as 0, formatted as 0000.00000; the code goes as one digit
-            // character, its enum value plus '0'.
-            fp.SendCommand(true, "D{0};{1};{2:0000.00000};{3}", number, fix(name, 10), rate == null ? 0M : rate.Value, (char)(code.GetHashCode() + '0'));
+            // character, its enum value plus '0', and no code as byte 255, as read() reads it.
+            fp.SendCommand(true, "D{0};{1};{2:0000.00000};{3}", number, fix(name, 10), rate == null ? 0M : rate.Value, code == null ? FP.enc.GetString(new byte[] { 255 }) : ((char)(code.Value + '0')).ToString());
         }
 
         public override string title()

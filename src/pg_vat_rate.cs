@@ -55,9 +55,9 @@ namespace FPUser
             decimal r;
             string res;
 
-            // An empty field programs the unused marker "-1.00%", the value format_rate shows as
-            // empty.
-            if (s.Trim().Length == 0)
+            // An empty or unset field programs the unused marker "-1.00%", the value format_rate
+            // shows as empty.
+            if (s == null || s.Trim().Length == 0)
             {
                 res = "-1.00%";
             }

@@ -104,6 +104,9 @@ namespace FPUser.Tests
                 page._number = "0";
                 page.read();
                 Assert.Null(page.code);
+                page.program();
+                page.read();
+                Assert.Null(page.code);
             }
         }
 
