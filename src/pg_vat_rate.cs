@@ -57,7 +57,7 @@ namespace FPUser
 
             // An empty or unset field programs the unused marker "-1.00%", the value format_rate
             // shows as empty.
-            if (s == null || s.Trim().Length == 0)
+            if (string.IsNullOrWhiteSpace(s))
             {
                 res = "-1.00%";
             }
