@@ -8,7 +8,7 @@ namespace FPUser
     {
         public override object ConvertTo(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
         {
-            if ((destinationType == typeof(string)))
+            if (destinationType == typeof(string))
             {
                 // Only conversion to string is changed, and the current culture is ignored; every
                 // other target type goes to the base converter.

@@ -27,10 +27,10 @@ namespace FPUser
             {
                 try
                 {
-                    object res = fp.SendCommandGetString("{0}", input);
+                    string res = fp.SendCommandGetString("{0}", input);
                     // A null reply shows "(няма)", and an exception shows its message in the
                     // result box.
-                    output = res == null ? "(няма)" : res.ToString();
+                    output = res ?? "(няма)";
                 }
                 catch (Exception e)
                 {

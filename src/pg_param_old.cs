@@ -115,7 +115,7 @@ namespace FPUser
         {
             // The device sends a fixed 2564 bytes after "<0"; the loop reads until all of them
             // have arrived.
-            const uint b_len = 0xa04;//2564;
+            const uint b_len = 2564;
 
             byte[] ram = new byte[b_len];
 
@@ -126,7 +126,7 @@ namespace FPUser
 
             while (pointer < ram.Length)
             {
-                int n = fp.port.Read(ram, pointer, (int)ram.Length - pointer);
+                int n = fp.port.Read(ram, pointer, ram.Length - pointer);
                 pointer += n;
 
                 // When cancelled, the rest of the buffer stays zero and is still dumped.
